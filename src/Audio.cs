@@ -33,9 +33,8 @@ namespace ConqueringOneself
         public static void LoadMusic(Microsoft.Xna.Framework.Game game)
         {
             music = new Dictionary<string, SoundEffect>();
-            // The path is built with backslashes and searched recursively, so files in subfolders
-            // under Music are loaded too.
-            DirectoryInfo d = new DirectoryInfo(game.Content.RootDirectory + "\\Music");
+            // The path is searched recursively, so files in subfolders under Music are loaded too.
+            DirectoryInfo d = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Music"));
             FileInfo[] files = d.GetFiles("*", SearchOption.AllDirectories);
 
             // get all the music file paths
@@ -43,9 +42,9 @@ namespace ConqueringOneself
             foreach (FileInfo f in files)
             {
                 string FullName = f.FullName;
-                // 9 is the length of "\Content\". For example, "...\Content\Music\duel.xnb"
+                // 9 is the length of "/Content/". For example, ".../Content/Music/duel.xnb"
                 // becomes "Music/duel.xnb", which is the relative form Content.Load expects.
-                string trimmed = FullName.Substring(f.FullName.LastIndexOf("\\Content\\") + 9);
+                string trimmed = FullName.Substring(f.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
                 paths.Add(trimmed.Replace("\\", "/"));
             }
 
@@ -76,7 +75,7 @@ namespace ConqueringOneself
         {
             sounds = new Dictionary<string, SoundEffect>();
             // Same steps as LoadMusic, but on the Sound folder.
-            DirectoryInfo d = new DirectoryInfo(game.Content.RootDirectory + "\\Sound");
+            DirectoryInfo d = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Sound"));
             FileInfo[] files = d.GetFiles("*", SearchOption.AllDirectories);
 
             // get all the sound file paths
@@ -84,7 +83,7 @@ namespace ConqueringOneself
             foreach (FileInfo f in files)
             {
                 string FullName = f.FullName;
-                string trimmed = FullName.Substring(f.FullName.LastIndexOf("\\Content\\") + 9);
+                string trimmed = FullName.Substring(f.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
                 paths.Add(trimmed.Replace("\\", "/"));
             }
 
