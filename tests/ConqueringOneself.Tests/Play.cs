@@ -66,6 +66,7 @@ namespace ConqueringOneself.Tests
             main.menuState = Main.MenuState.Main;
             main.battleState = Main.BattleState.Normal;
             Graphics.backlog.Clear();
+            Graphics.ChangeAspectRatio(0);
             main.FirstStart();
         }
 
