@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -81,8 +82,8 @@ namespace ConqueringOneself.Tests
         /// <summary>One turn: the hero picks heroMove while the Demon Lord's pattern gives lordMove.</summary>
         public static void Turn(Main main, Attack heroMove, Attack lordMove)
         {
-            main.player.availableAttacks = new System.Collections.Generic.List<Attack> { heroMove };
-            main.enemyPattern = new System.Collections.Generic.List<Attack> { lordMove };
+            main.player.availableAttacks = new List<Attack> { heroMove };
+            main.enemyPattern = new List<Attack> { lordMove };
             main.enemyPtnCounter = 0;
             main.selectedItem = 0;
             main.gameState = Main.GameState.SelectingMove;
