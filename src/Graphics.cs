@@ -266,6 +266,7 @@ namespace ConqueringOneself {
 			}
 			
 			icons.Clear();
+			printingLine = "";
 		}
 		
 		public static void ShowDemonLord() {

@@ -208,6 +208,10 @@ namespace ConqueringOneself.Tests
             for (int i = 0; i < 10; i++) Graphics.Msg("line " + i);
             for (int i = 0; i < 12; i++) Graphics.Update(second);
             Assert.Equal(Graphics.TEXT_MAIN_COUNT, Graphics.icons.Count);
+
+            Graphics.EraseCombatLog();
+            Graphics.Update(second);
+            Assert.All(Graphics.mainText, t => Assert.Equal("", t.text));
         });
 
         [Fact]
