@@ -509,7 +509,8 @@ namespace ConqueringOneself
 			tutorialState = 0;
 			victories = 0;
 			losses = 0;
-			level = 0;
+			level = 1;
+			menuState = MenuState.Main;
 			//open a streamwriter in the save file, overwriting its contents
 			FileStream fs = new FileStream("save.dat", FileMode.Create);
 			StreamWriter writer = new StreamWriter(fs);

@@ -98,6 +98,8 @@ namespace ConqueringOneself.Tests
             Assert.Equal("[stat]\nid=7\n[end]\n", File.ReadAllText("save.dat"));
             Assert.Equal(Main.GameState.Tutorial, main.gameState);
             Assert.Equal(0, main.victories);
+            Assert.Equal(1, main.level);
+            Assert.Equal(Main.MenuState.Main, main.menuState);
             Assert.Equal(7, main.userID);
         });
 
