@@ -390,15 +390,15 @@ namespace ConqueringOneself
 		}
 		
 		/// <summary>
-		/// Reads sections marked by "[" lines until a line containing "[end]". Blank lines and
-		/// lines before the first header are ignored.
+		/// Reads sections marked by "[" lines until a line containing "[end]" or the end of the
+		/// file. Blank lines and lines before the first header are ignored.
 		/// </summary>
 		public void LoadData()
 		{
 			if (File.Exists("save.dat")) {
-				StreamReader reader = new StreamReader("save.dat");
+				using StreamReader reader = new StreamReader("save.dat");
 				string part = "";
-				while (!(part.Contains("[end]"))) {//read all lines until reach [end]
+				while (!(part.Contains("[end]")) && !reader.EndOfStream) {//read all lines until reach [end]
 					string line = reader.ReadLine();
 					if (line.StartsWith("[")) {
 						part = line;

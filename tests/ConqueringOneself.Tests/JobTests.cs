@@ -24,6 +24,11 @@ namespace ConqueringOneself.Tests
             Assert.Equal(Main.GameState.TitleScreen, main.gameState);
             Assert.Equal(150, main.player.maxHP);
             Assert.Contains("Ann's stats:\nLevel: 3\nHP: 150", Graphics.title_text[0].text);
+
+            // a save cut off before [end] keeps what it holds
+            Play.Restart(main, "[stat]\nname=Ann\nhp=175\ntutorial=4\n");
+            Assert.Equal(Main.GameState.TitleScreen, main.gameState);
+            Assert.Equal(175, main.player.maxHP);
         });
 
         [Fact]
