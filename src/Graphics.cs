@@ -152,12 +152,11 @@ namespace ConqueringOneself {
 		public static Sprite moveList;
 		public static void DisplayMoves() {
 			// The list scrolls only once the selection passes the first TEXT_MOVELIST_COUNT
-			// entries. For example, selectedItem 13 gives offset 3, so rows 0 to 9 show moves 3 to
-			// 12. With this offset the selected move itself lands on row 10, one past the last
-			// visible row, so it is not highlighted.
+			// entries. For example, selectedItem 13 gives offset 4, so rows 0 to 9 show moves 4 to
+			// 13, and the selected move is on the last visible row.
 			int offset = main.selectedItem;
 			
-			offset -= TEXT_MOVELIST_COUNT;
+			offset -= TEXT_MOVELIST_COUNT - 1;
 			
 			if(offset < 0) offset = 0;
 			
@@ -178,10 +177,10 @@ namespace ConqueringOneself {
 			
 			moveList.enabled = true;
 			
-			// An icon is created for every known move, not just for the visible rows, and each
-			// call adds a fresh set. HideMoves must therefore run between calls, or icons pile up.
-			for(int i = 0; i < main.player.availableAttacks.Count; i++) {
-				Sprite newIcon = GetIcon(main.player.availableAttacks[i].name);
+			// An icon is created for each visible row, scrolled like the names, and each call adds
+			// a fresh set. HideMoves must therefore run between calls, or icons pile up.
+			for(int i = 0; i < TEXT_MOVELIST_COUNT && i+offset < main.player.availableAttacks.Count; i++) {
+				Sprite newIcon = GetIcon(main.player.availableAttacks[i+offset].name);
 				newIcon.SetPosition(ICON_ML_X, ICON_ML_Y+TEXT_MOVELIST_SPACING*i);
 				newIcon.depth = -10;
 				moveIcons.Add(newIcon);

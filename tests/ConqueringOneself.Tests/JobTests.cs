@@ -53,6 +53,13 @@ namespace ConqueringOneself.Tests
             Assert.Equal("(Press any key.)", Graphics.mainText[Graphics.TEXT_MAIN_COUNT - 1].text);
             main.FinishText();
             Assert.Equal(Main.GameState.SelectingMove, main.gameState);
+
+            // past ten moves the list scrolls so that the selected move is on the last row
+            main.player.availableAttacks = Enumerable.Range(0, 12).Select(id => new Attack(id)).ToList();
+            main.selectedItem = 11;
+            main.MoveSelection(-1);
+            Assert.Equal("Thunderstorm", Graphics.moveNames[Graphics.TEXT_MOVELIST_COUNT - 1].text);
+            Assert.Equal(Graphics.selectedColor, Graphics.moveNames[Graphics.TEXT_MOVELIST_COUNT - 1].color);
         });
 
         [Fact]
