@@ -430,9 +430,7 @@ namespace ConqueringOneself {
 					case "VIEW MOVES":
 						int offset1 = TEXT_TITLE_TEXT_Y;
 						
-						// The moves page sizes its shift from enemyPattern, not from
-						// availableAttacks.
-						int scrollSize1 = main.enemyPattern.Count-6;
+						int scrollSize1 = main.player.availableAttacks.Count-6;
 						if(scrollSize1 < 0) scrollSize1 = 0;
 						
 						offset1 -= (int)Math.Round((float)scrollSize1 - (TEXT_TITLE_TEXT_SPACING/2));
