@@ -101,7 +101,7 @@ namespace ConqueringOneself
                     {
                         // Scrolling uses IsKeyDown, not KeyPressed, so holding Page Up or Page
                         // Down repeats the scroll every SCROLL_DELAY milliseconds (200).
-                        if (pgUpDownDelay < 0f)
+                        if (pgUpDownDelay <= 0f)
                         {
                             if (newState.IsKeyDown(Keys.PageDown))
                             {
