@@ -108,13 +108,14 @@ namespace ConqueringOneself
         // play music
         public static void PlayMusic(string name, bool loop = true)
         {
-            // Stops the previous instance so that only one track plays at a time.
+            // Stops and frees the previous instance so that only one track plays at a time.
             if (currentMusic != null)
             {
                 if (currentMusic.State == SoundState.Playing)
                 {
                     currentMusic.Stop();
                 }
+                currentMusic.Dispose();
             }
 
             // Unlike PlaySound, an unknown name throws KeyNotFoundException here.
@@ -129,8 +130,8 @@ namespace ConqueringOneself
             // Unknown names are ignored quietly.
             if (sounds.ContainsKey(name))
             {
-                // A new instance on every call, so the same sound can overlap itself.
-                sounds[name].CreateInstance().Play();
+                // A pooled instance on every call, so the same sound can overlap itself.
+                sounds[name].Play();
             }
         }
     }
