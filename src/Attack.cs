@@ -169,21 +169,21 @@ namespace ConqueringOneself
             // unlearned entries are required.
             List<Attack> toReturn = new List<Attack>();
 
-            List<int> rand1 = new List<int>();
+            List<int> pickedIndices = new List<int>();
             Random rand = new Random();
-            while (rand1.Count < 3)
+            while (pickedIndices.Count < 3)
             {
                 // Next(n) returns 0 to n-1, so the result is always a valid index.
                 int x = rand.Next(unlearnedAttacks.Count);
-                if (!rand1.Contains(x))
-                    rand1.Add(x);
+                if (!pickedIndices.Contains(x))
+                    pickedIndices.Add(x);
             }
 
-            for(int i = 0; i < rand1.Count; i++)
+            for(int i = 0; i < pickedIndices.Count; i++)
             {
                 // Builds a fresh Attack from the id. The id stays in unlearnedAttacks; nothing
                 // here removes it.
-                toReturn.Add(new Attack(unlearnedAttacks[rand1[i]]));
+                toReturn.Add(new Attack(unlearnedAttacks[pickedIndices[i]]));
             }
 
             return toReturn;

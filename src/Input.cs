@@ -303,7 +303,7 @@ namespace ConqueringOneself
                             main.player.name = main.player.name.Substring(0, main.player.name.Length - 1);
                         // The trailing underscore is the visible cursor. It is not part of the
                         // name.
-                        main.nameEntry2.text = main.player.name + "_";
+                        main.nameEntryText.text = main.player.name + "_";
                     }
 
                     // final entering
@@ -313,8 +313,8 @@ namespace ConqueringOneself
                         if (main.player.name != "") // if something was typed
                         {
                             Audio.PlaySound("select");
-                            SpriteEngine.EraseGObject(main.nameEntry1);
-                            SpriteEngine.EraseGObject(main.nameEntry2);
+                            SpriteEngine.EraseGObject(main.nameEntryPrompt);
+                            SpriteEngine.EraseGObject(main.nameEntryText);
                             // A tutorialState above 3 means the tutorial is done, so Enter returns
                             // to the title screen instead of restarting it.
                             if (main.tutorialState > 3) // nice and hackish~
@@ -348,7 +348,7 @@ namespace ConqueringOneself
             {
                 Audio.PlaySound("blip");
                 main.player.name += letter;
-                main.nameEntry2.text = main.player.name + "_";
+                main.nameEntryText.text = main.player.name + "_";
             }
         }
     }

@@ -50,8 +50,8 @@ namespace ConqueringOneself
 		public const int LEVELUP_MOVE_CHOICES = 3;
 		
 		public Sprite tutorialSprite;
-		public GText nameEntry1 = null;
-		public GText nameEntry2 = null;
+		public GText nameEntryPrompt = null;
+		public GText nameEntryText = null;
 		
 		protected override void Initialize()
 		{
@@ -126,10 +126,10 @@ namespace ConqueringOneself
 		public void NameEntry()
 		{
 			gameState = GameState.NameEntry;
-			nameEntry1 = SpriteEngine.CreateGText("Hero, enter your name:", 250, 270);
-			nameEntry2 = SpriteEngine.CreateGText("_", 300, 300);
+			nameEntryPrompt = SpriteEngine.CreateGText("Hero, enter your name:", 250, 270);
+			nameEntryText = SpriteEngine.CreateGText("_", 300, 300);
 			// Shows the current name when entry is reopened from settings, with "_" as the cursor.
-			if (player != null) nameEntry2.text = player.name + "_";
+			if (player != null) nameEntryText.text = player.name + "_";
 		}
 		
 		public void Newbie()
@@ -149,11 +149,11 @@ namespace ConqueringOneself
 			moveset.Add(new Attack(1));
 			moveset.Add(new Attack(2));
 			// Keeps the hero's name across a rebuild, so only stats and moves reset.
-			string playArg = "";
+			string heroName = "";
 			if (player != null) {
-				playArg = player.name;
+				heroName = player.name;
 			}
-			player = new Character(playArg, 100, 100, moveset);
+			player = new Character(heroName, 100, 100, moveset);
 		}
 		
 		public void InitializeEnemy()

@@ -15,7 +15,7 @@ namespace ConqueringOneself.Tests
         {
             Play.Restart(main, null);
             Assert.Equal(Main.GameState.NameEntry, main.gameState);
-            Assert.Equal("Hero, enter your name:", main.nameEntry1.text);
+            Assert.Equal("Hero, enter your name:", main.nameEntryPrompt.text);
 
             Play.Restart(main, "[stat]\nname=Ann\ntutorial=3\n[end]\n");
             Assert.Equal(Main.GameState.Tutorial, main.gameState);
@@ -37,7 +37,7 @@ namespace ConqueringOneself.Tests
             Play.Restart(main, null);
             for (int i = 0; i < 30; i++) Input.AppendLetter("a");
             Assert.Equal(new string('a', 25), main.player.name);
-            Assert.Equal(main.player.name + "_", main.nameEntry2.text);
+            Assert.Equal(main.player.name + "_", main.nameEntryText.text);
         });
 
         [Fact]
