@@ -41,10 +41,9 @@ namespace ConqueringOneself
             List<string> paths = new List<string>();
             foreach (FileInfo f in files)
             {
-                string FullName = f.FullName;
                 // 9 is the length of "/Content/". For example, ".../Content/Music/duel.xnb"
                 // becomes "Music/duel.xnb", which is the relative form Content.Load expects.
-                string trimmed = FullName.Substring(f.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
+                string trimmed = f.FullName.Substring(f.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
                 paths.Add(trimmed.Replace("\\", "/"));
             }
 
@@ -82,8 +81,7 @@ namespace ConqueringOneself
             List<string> paths = new List<string>();
             foreach (FileInfo f in files)
             {
-                string FullName = f.FullName;
-                string trimmed = FullName.Substring(f.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
+                string trimmed = f.FullName.Substring(f.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
                 paths.Add(trimmed.Replace("\\", "/"));
             }
 

@@ -341,7 +341,7 @@ namespace ConqueringOneself {
 			if (wasCounter) dmg = 0;
 			if (dmg < 0) dmg = 0;
 			// The returned value is the full strength even when the victim had less MP left.
-			victim.MP -= (int)dmg;//deal the damage and cap it off at zero
+			victim.MP -= dmg;//deal the damage and cap it off at zero
 			if (victim.MP < 0) victim.MP = 0;
 			//tell the victim how much damage is dealt
 			if (dmg > 0) {//the damage isn't 0, so let's inform the user!

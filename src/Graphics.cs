@@ -188,8 +188,8 @@ namespace ConqueringOneself {
 			
 			// A bar is pushed left in proportion to the points lost. With HP 75/100 and length
 			// 300, X = 300 - 0.75*300 = 75. A maxHP or maxMP of 0 would divide by zero here.
-			hpBar.SetX(BAR_HP_LENGTH-(float)main.player.HP/(float)main.player.maxHP*BAR_HP_LENGTH);
-			mpBar.SetX(BAR_MP_LENGTH-(float)main.player.MP/(float)main.player.maxMP*BAR_MP_LENGTH);
+			hpBar.SetX(BAR_HP_LENGTH-(float)main.player.HP/main.player.maxHP*BAR_HP_LENGTH);
+			mpBar.SetX(BAR_MP_LENGTH-(float)main.player.MP/main.player.maxMP*BAR_MP_LENGTH);
 			hpText.text = main.player.HP + "/" + main.player.maxHP;
 			mpText.text = main.player.MP + "/" + main.player.maxMP;
 			

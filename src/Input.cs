@@ -67,7 +67,7 @@ namespace ConqueringOneself
                     if (main.gameState == Main.GameState.TitleScreen && main.menuState == Main.MenuState.Settings)
                     {
                         // selectedItem is used as an index into the settings options list.
-                        if (Graphics.SETTINGS_MENU_OPTIONS[(int)main.selectedItem] == "ERASE SAVED DATA")
+                        if (Graphics.SETTINGS_MENU_OPTIONS[main.selectedItem] == "ERASE SAVED DATA")
                         {
                             // Erasing needs Y, then E, then S, each pressed as a separate step in
                             // order. A key pressed out of order is ignored and the count stays
@@ -97,7 +97,7 @@ namespace ConqueringOneself
                     }
 
                     // scroll through shit
-                    if (main.gameState == Main.GameState.TitleScreen && (Graphics.TITLE_MENU_OPTIONS[(int)main.selectedItem] == "ANALYSIS" || Graphics.TITLE_MENU_OPTIONS[(int)main.selectedItem] == "VIEW HIGH SCORES"))
+                    if (main.gameState == Main.GameState.TitleScreen && (Graphics.TITLE_MENU_OPTIONS[main.selectedItem] == "ANALYSIS" || Graphics.TITLE_MENU_OPTIONS[main.selectedItem] == "VIEW HIGH SCORES"))
                     {
                         // Scrolling uses IsKeyDown, not KeyPressed, so holding Page Up or Page
                         // Down repeats the scroll every SCROLL_DELAY milliseconds (200).
@@ -108,9 +108,9 @@ namespace ConqueringOneself
                                 // Scroll is clamped to the range 0 to count-1. With an empty list
                                 // the length is -1, so the view does not scroll down.
                                 int length = 0;
-                                if (Graphics.TITLE_MENU_OPTIONS[(int)main.selectedItem] == "ANALYSIS")
+                                if (Graphics.TITLE_MENU_OPTIONS[main.selectedItem] == "ANALYSIS")
                                     length = main.enemyPattern.Count - 1;
-                                else if (Graphics.TITLE_MENU_OPTIONS[(int)main.selectedItem] == "VIEW HIGH SCORES")
+                                else if (Graphics.TITLE_MENU_OPTIONS[main.selectedItem] == "VIEW HIGH SCORES")
                                     length = HighScores.scores.Count - 1;
                                 if (Graphics.scroll < length)
                                     Graphics.scroll++;
