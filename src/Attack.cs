@@ -171,7 +171,7 @@ namespace ConqueringOneself
 
             List<int> pickedIndices = new List<int>();
             Random rand = new Random();
-            while (pickedIndices.Count < 3)
+            while (pickedIndices.Count < Main.LEVELUP_MOVE_CHOICES)
             {
                 // Next(n) returns 0 to n-1, so the result is always a valid index.
                 int x = rand.Next(unlearnedAttacks.Count);

@@ -129,7 +129,7 @@ namespace ConqueringOneself {
 			levelup_options = new List<GText>();
 			
 			// The level-up menu always has exactly three options.
-			for(int i = 0; i < 3; i++) {
+			for(int i = 0; i < Main.LEVELUP_MOVE_CHOICES; i++) {
 				GText newText = SpriteEngine.CreateGText("", TEXT_LEVELUP_MENU_X, TEXT_LEVELUP_MENU_Y+i*TEXT_LEVELUP_MENU_SPACING);
 				newText.depth = -30;
 				newText.enabled = false;
@@ -641,7 +641,7 @@ namespace ConqueringOneself {
 						break;
 					case 1:
 						SpriteEngine.ChangeResolution(1280, 720);
-						SpriteEngine.cameraOffsetX = -133;
+						SpriteEngine.cameraOffsetX = WIDESCREEN_OFFSET;
 						break;
 					case 2:
 						SpriteEngine.ChangeResolution(1280, 800);
