@@ -533,9 +533,7 @@ namespace ConqueringOneself {
 			title_options.Clear();
 			
 			for(int i = 0; i < title_text.Count; i++) {
-				if(
-					title_text[i] != null)
-					SpriteEngine.EraseGObject(title_text[i]);
+				if(title_text[i] != null) SpriteEngine.EraseGObject(title_text[i]);
 			}
 			title_text.Clear();
 			

@@ -174,10 +174,9 @@ namespace ConqueringOneself
 		
 		public void InitializeEnemyMoveListFirst()
 		{
-			enemyPattern = new List<Attack>();{
-				enemyPattern.Add(new Attack(1));
-				enemyPattern.Add(new Attack(0));
-			}
+			enemyPattern = new List<Attack>();
+			enemyPattern.Add(new Attack(1));
+			enemyPattern.Add(new Attack(0));
 		}
 		
 		
